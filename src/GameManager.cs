@@ -513,7 +513,7 @@ public class GameManager : MonoBehaviour
         Debug.Log("Game End");
         
         startBtn.gameObject.SetActive(true);
-        UiManager.instance.OpenUi((int)UiManager.uiType.Lose);
+        UiManager.instance.OpenUi((int)UiManager.UiSection.Retry);
         // GameEnd is raised without a null check. It is non-null only after Start has subscribed
         // GMGameEnd.
         GameEnd();
@@ -577,7 +577,7 @@ public class GameManager : MonoBehaviour
         GameRunning = true;
         startBtn.gameObject.SetActive(false);
         loseScreen.SetActive(false);
-        UiManager.instance.OpenUi((int)UiManager.uiType.Game);
+        UiManager.instance.OpenUi((int)UiManager.UiSection.Play);
         if (GameStart != null)
             GameStart();
         GeneralUnpause();
@@ -607,7 +607,7 @@ public class GameManager : MonoBehaviour
     {
         IsPaused = true;
         unpauseCounter.gameObject.SetActive(false);
-        UiManager.instance.OpenUi((int)UiManager.uiType.Pause);
+        UiManager.instance.OpenUi((int)UiManager.UiSection.Pause);
         // With timeScale at 0, deltaTime stops. The countdowns therefore measure
         // realtimeSinceStartup.
         Time.timeScale = 0f;
@@ -638,7 +638,7 @@ public class GameManager : MonoBehaviour
         Debug.Log("Pause Ended counting");
         Time.timeScale = 1;
         unPauseOverlay.SetActive(false);
-        UiManager.instance.OpenUi((int)UiManager.uiType.Game);
+        UiManager.instance.OpenUi((int)UiManager.UiSection.Play);
         IsPaused = false;
     }
 
@@ -651,7 +651,7 @@ public class GameManager : MonoBehaviour
     {
         Debug.Log("Unpausing");
         IsPaused = true;
-        UiManager.instance.OpenUi((int)UiManager.uiType.Pause);
+        UiManager.instance.OpenUi((int)UiManager.UiSection.Pause);
         Time.timeScale = 0f;
         Debug.Log("Unpausing");
         unpauseCounter.gameObject.SetActive(true);

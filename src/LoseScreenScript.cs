@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The lose screen: counts up the run's score and the car-reward bar when it opens.
+/// </summary>
+public class LoseScreenScript : MonoBehaviour
+{
+    public static LoseScreenScript instance;
+
+    public GameObject doubleCoinsBtnGo;
+    public GameObject tutOverlay;
+    public GameObject continiueBtn;
+
+    public Text scoreText;
+    public Text totalCarsText;
+    public Slider rewardSlider;
+    public Text rewardAmountText;
+    public Image rewardImage;
+
+    void Awake()
+    {
+        if (instance == null) instance = this;
+        else
+        {
+            Debug.Log("Found another lose screen, destroying the one on : " + gameObject.name);
+            Destroy(this);
+        }
+    }
+
+    void OnEnable()
+    {
+        UiManager.instance.RunningNumbers(0, GameManager.instance.currentRun.score, scoreText);
+        UiManager.instance.RunningTotalCarsNumbers(totalCarsText, rewardSlider, rewardAmountText, rewardImage);
+    }
+}
