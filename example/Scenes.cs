@@ -245,7 +245,7 @@ public static class Scenes
         for (int i = 0; i < 3; i++)
         {
             var lane = Go("Lane" + i, null, -1.5f + 1.5f * i, 0, -1);
-            Go("Marker", Go("SpawnPoints", lane.transform).transform);
+            Go("Marker", Go("SpawnPoints", lane.transform).transform, 0, -0.9f);
             Box(lane, 1.4f, 10f, false);
             var ls = lane.AddComponent<LaneScript>();
             ls.trigger = Box(lane, 1f, 1.8f, true);
@@ -446,7 +446,7 @@ public static class Scenes
         gm.backgroundMusic = Clip("music", 120f);
         gm.collisionExplosionGo = explosion;
         gm.explosionSound = Clip("explosion", 1f);
-        gm.carSpawnInterval = 2f;
+        gm.carSpawnInterval = 3f;
         Set(gm, "shakeAmount", 0.1f);
         Set(gm, "shakeDuration", 0.3f);
         Set(gm, "decreaseFactor", 1f);

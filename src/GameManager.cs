@@ -542,8 +542,9 @@ public class GameManager : MonoBehaviour
         PlayerScript.instance.SaveLocalGameData();
         PlayerScript.instance.SaveToCloud();
         
-        // Interstitials show only once 180 s have passed since the scene loaded.
-        if (Time.timeSinceLevelLoad >= 180f)
+        // Interstitials show only once 180 s have passed since the scene loaded, and never once
+        // no-ads is bought.
+        if (Time.timeSinceLevelLoad >= 180f && !PlayerScript.instance.playerData.noAds)
         {
             AdmobService.instance.ShowInterstitialAd();
         }
@@ -677,6 +678,10 @@ public class GameManager : MonoBehaviour
 
     private void PlayMusic()
     {
+        AudioSource aud = GetComponent<AudioSource>();
+        aud.clip = backgroundMusic;
+        aud.loop = true;
+        aud.Play();
     }
 
     /// <summary>

@@ -401,8 +401,8 @@ public class LaneScript: MonoBehaviour
     IEnumerator DoubleTapListener()
     {
         // At a near-zero timeScale, such as when paused, no double-tap window opens, but the hold
-        // check still runs after the delay.
-        if(Time.timeScale > 0.05f)
+        // check still runs after the delay. Tutorial step 2 waits, frozen, for a double tap.
+        if(Time.timeScale > 0.05f || TutorialManager.instance.currentTut == 2)
         {
             doubleTap = true;
         }

@@ -32,5 +32,12 @@ public class LoseScreenScript : MonoBehaviour
     {
         UiManager.instance.RunningNumbers(0, GameManager.instance.currentRun.score, scoreText);
         UiManager.instance.RunningTotalCarsNumbers(totalCarsText, rewardSlider, rewardAmountText, rewardImage);
+
+        // Tutorial part two starts on the lose screen of the run after part one.
+        TutorialManager tm = TutorialManager.instance;
+        if (tm.partOneDone && !tm.partTwoDone)
+        {
+            tm.HandleTutorial(6);
+        }
     }
 }

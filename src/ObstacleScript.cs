@@ -208,6 +208,8 @@ public class ObstacleScript : MonoBehaviour
 
     void PlayMainSound()
     {
-
+        AudioSource aud = GetComponent<AudioSource>();
+        aud.clip = audioList[Random.Range(0, audioList.Count)];
+        aud.Play();
     }
 }

@@ -61,6 +61,8 @@ public class PowerUpManager : MonoBehaviour
 
     float randomFloat;
 
+    IEnumerator shieldRoutine;
+
     public bool isAllowed = true;
 
     private void Awake()
@@ -408,17 +410,16 @@ public class PowerUpManager : MonoBehaviour
             }
         }
 
-        if(state)
+        // A new shield replaces the running timer.
+        if (shieldRoutine != null)
         {
-            // StopCoroutine with a new iterator does not stop the timer already running, so
-            // picking up a shield again starts a second countdown.
-            StopCoroutine(ShieldCounter());
-            StartCoroutine(ShieldCounter());
+            StopCoroutine(shieldRoutine);
         }
 
-        if(!state)
+        if(state)
         {
-            StopCoroutine(ShieldCounter());
+            shieldRoutine = ShieldCounter();
+            StartCoroutine(shieldRoutine);
         }
     }
 
@@ -435,9 +436,7 @@ public class PowerUpManager : MonoBehaviour
         float time = 0;
         while (time < shieldDuration) 
         {
-            // The car alpha here uses scoreMultDuration rather than shieldDuration, so it does not
-            // reach 0 when the shield ends unless the two durations are equal.
-            carAlpha = (scoreMultDuration - time) / scoreMultDuration;
+            carAlpha = (shieldDuration - time) / shieldDuration;
             shieldRemainingTime = ((shieldDuration - time)/ shieldDuration);
             yield return 0;
             time += Time.deltaTime;
@@ -556,8 +555,7 @@ public class PowerUpManager : MonoBehaviour
 
     public void AddCoins(int amount)
     {
-        // One coin is counted per call, whatever amount is passed.
-        GameManager.instance.currentRun.coinsCollected++;
+        GameManager.instance.currentRun.coinsCollected += amount;
         UiManager.instance.UpdateAllUi();
     }
 

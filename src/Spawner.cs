@@ -23,9 +23,7 @@ public class Spawner : MonoBehaviour {
     public void SpawnScoreable() {
         if (!gm.debug) {
             GameObject tempCarGo;
-            // Random.Range with ints excludes the max, so the last prefab in scoreables is never
-            // picked.
-            tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length - 1)]);
+            tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
             tempCarGo.transform.position = GetRandomSpawnPoint();
             ObstacleScript tempScript = tempCarGo.GetComponent<ObstacleScript>();
             // Speed is within ±20% of the current speed, e.g. 10 gives 8 to 12, then clamped to
@@ -78,7 +76,7 @@ public class Spawner : MonoBehaviour {
         if (!gm.debug) {
 
             GameObject tempCarGo;
-            tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length - 1)]);
+            tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
             tempCarGo.transform.position = GetRandPos();
             tempScript = tempCarGo.GetComponent<ObstacleScript>();
             tempScript.speed = Random.Range(gm.currentSpeed - gm.currentSpeed / 5,
@@ -102,7 +100,7 @@ public class Spawner : MonoBehaviour {
     public void SpawnScoreable(float speed) {
         if (!gm.debug) {
             GameObject tempCarGo;
-            tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length - 1)]);
+            tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
             tempCarGo.transform.position = GetRandPos();
             tempCarGo.GetComponent<ObstacleScript>().speed = speed;
             gm.scoreables.Add(tempCarGo);

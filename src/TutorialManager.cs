@@ -168,7 +168,8 @@ public class TutorialManager : MonoBehaviour
 
             case 2:
                 gm.lanes[2].ForceCarSpawn();
-                gm.lanes[2].vehicleList[0].GetComponent<VehicleScript>().speed = 2.2f;
+                VehicleScript boostCar = gm.lanes[2].vehicleList[gm.lanes[2].vehicleList.Count - 1];
+                boostCar.speed = 2.2f;
 
                 ObstacleScript droneScript = gm.spawnManager.spawnerList[1].SpawnScoreableReturn();
                 droneScript.transform.position = new Vector3(droneScript.transform.position.x, 2.3f, droneScript.transform.position.z);
@@ -179,7 +180,7 @@ public class TutorialManager : MonoBehaviour
                 inputAllowed = true;
                 // Raised above the road arrows at 45, so the forced car and drone draw over them.
                 droneScript.graphic.sortingOrder = 46;
-                gm.lanes[2].vehicleList[0].carGraphic.sortingOrder = 46;
+                boostCar.carGraphic.sortingOrder = 46;
 
                 SlowGame();
                 ActivateOveraly(2);
@@ -190,6 +191,7 @@ public class TutorialManager : MonoBehaviour
                 {
                     g.GetComponent<SpriteRenderer>().sortingOrder = 45;
                 }
+                StartCoroutine(NextWhenCarLeft(gm.lanes[2], boostCar, 3));
 
                 break;
 
@@ -208,7 +210,7 @@ public class TutorialManager : MonoBehaviour
 
             case 4:
                 gm.lanes[0].ForceCarSpawn();
-                VehicleScript carScript = gm.lanes[0].vehicleList[0];
+                VehicleScript carScript = gm.lanes[0].vehicleList[gm.lanes[0].vehicleList.Count - 1];
                 carScript.speed = 2.5f;
                 yield return new WaitForSeconds(1f);
                 // Places the coin 7 units above the forced car's position.
@@ -226,6 +228,7 @@ public class TutorialManager : MonoBehaviour
                 partOneDone = true;
                 PlayerPrefs.SetInt("TutorialPart1", 1);
                 PlayerPrefs.Save();
+                StartCoroutine(NextWhenCarLeft(gm.lanes[0], carScript, 5));
                 break;
 
             case 5:
@@ -272,11 +275,13 @@ public class TutorialManager : MonoBehaviour
                 ls.continiueBtn.SetActive(false);
                 worldOverlay.SetActive(false);
                 shopShieldOverlay.SetActive(false);
+                FinishTutorial();
 
                 break;
             case 8:
 
-                float tempSpeed = gm.lanes[1].vehicleList[0].speed;
+                VehicleScript holdCar = gm.lanes[1].vehicleList[0];
+                float tempSpeed = holdCar.speed;
 
                 float timer = 0f;
                 // While the finger is up, time is frozen and deltaTime is 0, so the timer stands
@@ -310,10 +315,27 @@ public class TutorialManager : MonoBehaviour
 
                 Time.timeScale = 1;
                 currentTut = 0;
+                StartCoroutine(NextWhenCarLeft(gm.lanes[1], holdCar, 1));
 
                 break;
         }
         yield return null;
+    }
+
+    /// <summary>
+    /// Starts step next once the step's lesson car has driven off the road. A car that is destroyed
+    /// instead, as when a new run clears the road, starts nothing.
+    /// </summary>
+    IEnumerator NextWhenCarLeft(LaneScript lane, VehicleScript lessonCar, int next)
+    {
+        while (lane.vehicleList.Contains(lessonCar))
+        {
+            yield return null;
+        }
+        if (lessonCar)
+        {
+            HandleTutorial(next);
+        }
     }
 
     /// <summary>
@@ -430,13 +452,17 @@ public class TutorialManager : MonoBehaviour
         {
             overlays[i].SetActive(false);
         }
-        // Chains the steps: 0 runs the hold check in step 8, 3 moves on to 4, 5 starts the game,
-        // and 7 finishes the tutorial.
+        // Chains the steps: 0 runs the hold check in step 8, 1 moves on to 2, 3 moves on to 4, 5
+        // starts the game, and 7 finishes the tutorial.
         if (currentTut == 0)
         {
 
 
             HandleTutorial(8);
+        }
+        else if (currentTut == 1)
+        {
+            HandleTutorial(2);
         }
         else if (currentTut == 2 || currentTut == 3)
         {
@@ -484,6 +510,7 @@ public class TutorialManager : MonoBehaviour
         PlayerPrefs.SetInt("TutorialPart2", 1);
 
         PlayerPrefs.Save();
+        HandleShopBtn();
     }
 
     /// <summary>

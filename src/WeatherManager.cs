@@ -29,11 +29,6 @@ public class WeatherManager : MonoBehaviour {
             Destroy(this);
         }
     }
-    void Start() {
-        // Subscribing in both OnEnable and Start adds the handler twice, so RandomWeather runs
-        // twice per game start.
-        GameManager.GameStart += RandomWeather;
-    }
     private void OnEnable() {
         GameManager.GameStart += RandomWeather;
     }
@@ -71,7 +66,9 @@ public class WeatherManager : MonoBehaviour {
                 }
             }
         }
-        // Each call starts another timer without stopping the previous one, so timers can pile up.
+        if (counter != null) {
+            StopCoroutine(counter);
+        }
         counter = CountToWeather();
         StartCoroutine(counter);
     }
