@@ -525,7 +525,7 @@ public class PowerUpManager : MonoBehaviour
         scoreMultDuration = GetPowerupById(3).levelInfo[GetPowerupById(3).lvl].duration;
         // The multiplier is set to 2 for the level's duration; calling this again adds delay and
         // runs a second routine alongside the first.
-        gm.ModifyScoreMultiplier(scoreMultDuration, 2);
+        gm.ModifyScoreMultiplier(scoreMultDuration, 1);
         carAlpha = 1;
         scoreMultiplierActive = true;
 

@@ -1,0 +1,194 @@
+using System.Linq;
+using System.Text;
+using GooglePlayGames;
+using GooglePlayGames.BasicApi.SavedGame;
+using UnityEngine;
+using Xunit;
+
+public class RunTests : GameTest
+{
+    [Fact]
+    public void SplashOpensTheGameAtTheMainMenu()
+    {
+        Scenes.Launch(0);
+        Assert.True(Open("Splash"));
+        Player.Wait(1f);
+        Assert.False(Open("Splash"));
+        Assert.Equal((int)UiManager.UiSection.MainMenu, UiManager.instance.currentUI);
+        Assert.True(Open("Play") && Open("Tutorial"));
+    }
+
+    [Fact]
+    public void PlayShowsTheSlidesThenCarsComeUpTheLanes()
+    {
+        Launch();
+        Gm.debug = true;
+        Click("Play");
+        Assert.True(Open("Slide0"));
+        Assert.Equal(0f, Time.timeScale);
+        Click("Next");
+        Assert.True(Open("Slide1") && !Open("Slide0"));
+        Click("Next");
+        Click("Next");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal("0", Gm.scoreUI.text);
+        var car = WaitForCar();
+        float y = car.transform.position.y;
+        Player.Wait(1f);
+        Assert.True(car.transform.position.y > y);
+    }
+
+    [Fact]
+    public void ACarReachingTheScoreAreaScoresAndCounts()
+    {
+        Launch();
+        StartRun();
+        for (int i = 0; i < 1200 && Gm.score == 0; i++) Host.Frame(Player.FrameTime);
+        Assert.Equal(100f, Gm.score);
+        Assert.Equal("100", Gm.scoreUI.text);
+        Assert.Equal(1, Gm.currentRun.totalCarsThisRun);
+    }
+
+    [Fact]
+    public void HoldingALaneStopsItsCarsAndReleasingLetsThemGo()
+    {
+        Launch();
+        StartRun();
+        var car = WaitForCar();
+        Player.Press(LaneOf(car));
+        Player.Wait(1.5f);
+        float y = car.transform.position.y;
+        Player.Wait(1f);
+        Assert.False(car.isMoving);
+        Assert.Equal(y, car.transform.position.y);
+        Player.Release();
+        Player.Wait(1f);
+        Assert.True(car.isMoving);
+        Assert.True(car.transform.position.y > y + 0.5f);
+    }
+
+    [Fact]
+    public void DoubleTapBoostsOnceUntilTheBoostRecharges()
+    {
+        Launch();
+        StartRun();
+        var car = WaitForCar();
+        float speed = car.speed;
+        var lane = car.ls;
+        Player.DoubleTap(LaneOf(car));
+        Assert.Equal(speed * 2, car.speed);
+        Assert.False(lane.boostReady);
+        Player.Wait(1.1f);
+        Assert.Equal(speed, car.speed);
+        Player.DoubleTap(LaneOf(car));
+        Assert.Equal(speed, car.speed);
+        Assert.True(car.isMoving);
+        Player.Wait(2f);
+        Assert.True(lane.boostReady);
+        Player.DoubleTap(LaneOf(car));
+        Assert.Equal(speed * 2, car.speed);
+    }
+
+    [Fact]
+    public void ACrashEndsTheRunPaysCoinsAndSavesTheHighScore()
+    {
+        Launch();
+        StartRun();
+        for (int i = 0; i < 1200 && Gm.score == 0; i++) Host.Frame(Player.FrameTime);
+        Gm.currentRun.coinsCollected = 3;
+        Crash();
+        Player.Wait(1f);
+        Assert.Equal((int)UiManager.UiSection.Retry, UiManager.instance.currentUI);
+        Assert.True(Open("LoseScreen"));
+        Assert.Equal(3, Data.currency);
+        Assert.Equal(100f, Saved().highScore);
+        Assert.Contains("best score 100", Output(PlayerScript.ShowLeaderboardUi));
+        byte[] cloud = null;
+        var client = PlayGamesPlatform.Instance.SavedGame;
+        client.OpenWithAutomaticConflictResolution("SaveData", DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime,
+            (status, game) => client.ReadBinaryData(game, (s, bytes) => cloud = bytes));
+        Assert.Equal(100f, JsonUtility.FromJson<SaveData>(Encoding.UTF8.GetString(cloud)).highScore);
+    }
+
+    [Fact]
+    public void At1500PointsContinueResumesAfterTheCountdownWithoutTheCrashedPair()
+    {
+        Launch();
+        StartRun();
+        var car = WaitForCar();
+        Gm.score = 1500;
+        var drone = SendDrone(car);
+        Player.Wait(0.2f);
+        Assert.True(Open("KeepPlayingOffer") && !Open("DoubleCoinsOffer"));
+        string ads = Output(() => Click("Continue"));
+        Assert.Contains("rewarded video", ads);
+        Assert.Contains("watch_ad rewarded_ad=continue", ads);
+        Player.Wait(1f);
+        Assert.True(Gm.GameRunning && Gm.IsPaused);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(car == null && drone == null);
+        Player.Wait(2.1f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(Gm.IsPaused);
+    }
+
+    [Fact]
+    public void With10CoinsDoubleCoinsPaysTheRunsCoinsAgain()
+    {
+        Launch();
+        StartRun();
+        Gm.currentRun.coinsCollected = 12;
+        Crash();
+        Assert.True(Open("DoubleCoinsOffer") && !Open("KeepPlayingOffer"));
+        Assert.Equal(12, Data.currency);
+        Click("DoubleCoins");
+        Player.Wait(0.5f);
+        Assert.Equal(24, Data.currency);
+        Assert.True(Open("LoseScreen"));
+    }
+
+    [Fact]
+    public void RetryStartsANewRunHomeGoesBackAndLateRetriesShowAnInterstitial()
+    {
+        Launch();
+        StartRun();
+        Crash();
+        Player.Wait(1f);
+        Assert.DoesNotContain("interstitial", Output(() => Click("Retry")));
+        Assert.True(Gm.GameRunning);
+        Assert.Equal(0f, Gm.score);
+        Assert.True(Open("PlayUI"));
+        Crash();
+        Player.Wait(1f);
+        Click("Home");
+        Assert.True(Open("MainMenu") && !Open("LoseScreen"));
+        Player.Wait(180f);
+        Gm.debug = true;
+        Click("Play");
+        Crash();
+        Player.Wait(1f);
+        Assert.Contains("Ad: interstitial", Output(() => Click("Retry")));
+    }
+
+    [Fact]
+    public void PauseStopsTimeAndResumeCountsDownThreeSeconds()
+    {
+        Launch();
+        StartRun();
+        var car = WaitForCar();
+        Click("Pause");
+        Assert.True(Open("PauseMenu") && Gm.IsPaused);
+        float y = car.transform.position.y;
+        Player.Wait(2f);
+        Assert.Equal(y, car.transform.position.y);
+        Click("Resume");
+        Player.Wait(1f);
+        Assert.Equal("2", Gm.unpauseCounter.text);
+        Assert.Equal(0f, Time.timeScale);
+        Player.Wait(2.1f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(Open("PlayUI") && !Gm.IsPaused);
+        Player.Wait(0.5f);
+        Assert.True(car.transform.position.y > y);
+    }
+}
