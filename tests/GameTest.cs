@@ -16,7 +16,11 @@ public abstract class GameTest : IDisposable
 {
     readonly string save = Path.Combine(Path.GetTempPath(), "lane-game-tests", Guid.NewGuid().ToString("N"));
 
-    protected GameTest() { Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", save); }
+    protected GameTest()
+    {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", save);
+        Host.Reset();
+    }
     public void Dispose() { Directory.Delete(save, true); }
 
     protected static GameManager Gm { get { return GameManager.instance; } }
