@@ -21,7 +21,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", save);
         Host.Reset();
     }
-    public void Dispose() { Directory.Delete(save, true); }
+    public void Dispose() { if (Directory.Exists(save)) Directory.Delete(save, true); }
 
     protected static GameManager Gm { get { return GameManager.instance; } }
     protected static PowerUpManager Pm { get { return PowerUpManager.instance; } }
