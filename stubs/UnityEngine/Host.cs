@@ -75,7 +75,7 @@ namespace UnityEngine
             foreach (var i in invokes.Where(i => i.due <= Time.time).ToArray())
             {
                 invokes.Remove(i);
-                if (i.owner) Call(i.owner, i.method, null);
+                if (i.owner) Call(i.owner, i.method);
             }
             Resume(false);
             Resume(true);
@@ -195,7 +195,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour && c.awoken && !c.destroyed) Send(c, message, arg);
         }
 
-        static void Call(MonoBehaviour owner, string method, object arg)
+        static void Call(MonoBehaviour owner, string method)
         {
             var m = Method(owner.GetType(), method, 0);
             if (m == null) Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
@@ -262,7 +262,6 @@ namespace UnityEngine
         internal static void StopRoutines(MonoBehaviour owner)
         {
             foreach (var c in routines) if (c.owner == (object)owner) c.done = true;
-            invokes.RemoveAll(i => (object)i.owner == owner && owner.destroyed);
         }
 
         internal static void Invoke(MonoBehaviour owner, string method, float time) { invokes.Add((owner, method, Time.time + time)); }
