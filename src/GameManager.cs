@@ -482,6 +482,10 @@ public class GameManager : MonoBehaviour
         else if (canDoubleCoins && currentRun.coinsCollected >= 10)
         {
             DoubleCoinsGo.SetActive(true);
+            // A DoubleCoins hides the button. The lose screen's script wakes when that screen first
+            // opens, and until then nothing has hidden it.
+            if (LoseScreenScript.instance != null)
+                LoseScreenScript.instance.doubleCoinsBtnGo.SetActive(true);
             keepPlayingGo.SetActive(false);
         }
         else
@@ -525,6 +529,7 @@ public class GameManager : MonoBehaviour
         AdmobService.instance.GetRewardAd();
         
         PlayerScript.instance.playerData.totalCars += currentRun.totalCarsThisRun;
+        currentRun.totalCarsThisRun = 0;
         
         if (startGame)
         {
@@ -578,7 +583,6 @@ public class GameManager : MonoBehaviour
         GameRunning = true;
         startBtn.gameObject.SetActive(false);
         loseScreen.SetActive(false);
-        UiManager.instance.OpenUi((int)UiManager.UiSection.Play);
         if (GameStart != null)
             GameStart();
         GeneralUnpause();
@@ -669,6 +673,7 @@ public class GameManager : MonoBehaviour
         unPauseOverlay.SetActive(false);
         unpauseCounter.gameObject.SetActive(false);
         unpauseCounter.gameObject.SetActive(false);
+        UiManager.instance.OpenUi((int)UiManager.UiSection.Play);
         IsPaused = false;
     }
 

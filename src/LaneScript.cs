@@ -119,6 +119,7 @@ public class LaneScript: MonoBehaviour
         StopAllCoroutines();
 
         carSpeed = originalSpeed;
+        isReady = true;
 
         boostReady = true;
         foreach (SpriteRenderer arrow in boostArrows)

@@ -14,10 +14,14 @@ public class PlayerScript : MonoBehaviour
     public SaveData playerData;
 
     private const string saveKey = "SaveData";
+    private byte[] cloudData;
 
     void Awake()
     {
-        if (instance == null) instance = this;
+        if (instance == null)
+        {
+            instance = this;
+        }
         else
         {
             Debug.Log("Found another PlayerScript, destroying the one on : " + gameObject.name);
@@ -48,8 +52,21 @@ public class PlayerScript : MonoBehaviour
             }
         }
 
-        PlayGamesPlatform.Instance.Authenticate(success =>
-            UiManager.instance.GoogleDebugText(success ? "Signed in to Google Play Games" : "Google Play Games sign-in failed"));
+        UiManager.instance.UpdateAllUi();
+
+        PlayGamesPlatform.Instance.Authenticate(OnAuthenticated);
+    }
+
+    private void OnAuthenticated(bool success)
+    {
+        if (success)
+        {
+            UiManager.instance.GoogleDebugText("Signed in to Google Play Games");
+        }
+        else
+        {
+            UiManager.instance.GoogleDebugText("Google Play Games sign-in failed");
+        }
     }
 
     public void CreateNewProfile()
@@ -63,7 +80,11 @@ public class PlayerScript : MonoBehaviour
         playerData.powerups.Clear();
         foreach (PowerupInfo info in PowerUpManager.instance.allPowerups)
         {
-            playerData.powerups.Add(new SaveData.PowerupState { id = info.id, available = info.available, lvl = info.lvl });
+            SaveData.PowerupState state = new SaveData.PowerupState();
+            state.id = info.id;
+            state.available = info.available;
+            state.lvl = info.lvl;
+            playerData.powerups.Add(state);
         }
         return JsonUtility.ToJson(playerData);
     }
@@ -77,17 +98,28 @@ public class PlayerScript : MonoBehaviour
     public void SaveToCloud()
     {
         if (!PlayGamesPlatform.Instance.IsAuthenticated())
-            return;
-
-        byte[] data = Encoding.UTF8.GetBytes(SaveJson());
-        ISavedGameClient client = PlayGamesPlatform.Instance.SavedGame;
-        client.OpenWithAutomaticConflictResolution(saveKey, DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime, (status, game) =>
         {
-            if (status == SavedGameRequestStatus.Success)
-            {
-                client.CommitUpdate(game, new SavedGameMetadataUpdate.Builder().Build(), data, (commitStatus, saved) => Debug.Log("Cloud save: " + commitStatus));
-            }
-        });
+            return;
+        }
+
+        cloudData = Encoding.UTF8.GetBytes(SaveJson());
+        ISavedGameClient client = PlayGamesPlatform.Instance.SavedGame;
+        client.OpenWithAutomaticConflictResolution(saveKey, DataSource.ReadCacheOrNetwork,
+            ConflictResolutionStrategy.UseLongestPlaytime, OnSavedGameOpened);
+    }
+
+    private void OnSavedGameOpened(SavedGameRequestStatus status, ISavedGameMetadata game)
+    {
+        if (status == SavedGameRequestStatus.Success)
+        {
+            SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder().Build();
+            PlayGamesPlatform.Instance.SavedGame.CommitUpdate(game, update, cloudData, OnSavedGameWritten);
+        }
+    }
+
+    private void OnSavedGameWritten(SavedGameRequestStatus status, ISavedGameMetadata game)
+    {
+        Debug.Log("Cloud save: " + status);
     }
 
     public void AddCoins(int amount)

@@ -134,6 +134,7 @@ public class ShopItemScript : MonoBehaviour {
             PlayerScript.instance.playerData.carList.Add(itemNumber);
             buyBtn.interactable = false;
             PlayerScript.instance.SaveLocalGameData();
+            um.UpdateAllUi();
             meterGo.GetComponent<PowerupUILevelMeter>().ActivateOwned();
         }
     }

@@ -33,6 +33,7 @@ public class SpawnManager : MonoBehaviour
     public void GameStart()
     {
 
+        StopAllCoroutines();
         StartCoroutine(SpawnObstacle());
     }
 

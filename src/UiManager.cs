@@ -194,6 +194,7 @@ public class UiManager : MonoBehaviour
         {
 			t.text = PlayerScript.instance.playerData.currency.ToString ("F0");
 		}
+		highScoreText.text = PlayerScript.instance.playerData.highScore.ToString ("F0");
 	}
 
 	public void Save ()

@@ -167,14 +167,15 @@ public class FeatureTests : GameTest
         Assert.False(Pm.GetPowerupById(3).available);
         Assert.Equal(10, Data.currency);
 
-        Data.currency = 40;
+        Data.currency = 45;
         Click("TruckItem/BuyBtn");
-        Assert.Equal(10, Data.currency);
+        Assert.Equal(15, Data.currency);
+        Assert.Equal("15", UiManager.instance.currencyUiList[1].text);
         Assert.Contains(1, Data.carList);
         Assert.False(GameObject.Find("TruckItem").transform.Find("BuyBtn").GetComponent<Button>().interactable);
 
         Restart();
-        Assert.Equal(10, Data.currency);
+        Assert.Equal(15, Data.currency);
         Assert.True(Pm.GetPowerupById(1).available);
         Assert.Equal(5, Pm.GetPowerupById(1).lvl);
         StartRun();
@@ -220,6 +221,14 @@ public class FeatureTests : GameTest
         Assert.Equal("6/15", ls.totalCarsText.text);
         Assert.Equal(5, Data.currency);
         Assert.Equal(6, Data.totalCars);
+
+        Click("Retry");
+        Gm.currentRun.totalCarsThisRun = 2;
+        Crash();
+        Player.Wait(1f);
+        Click("Home");
+        Player.Wait(3f);
+        Assert.Equal(8, Data.totalCars);
     }
 
     [Fact]

@@ -108,18 +108,24 @@ public class RunTests : GameTest
         client.OpenWithAutomaticConflictResolution("SaveData", DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime,
             (status, game) => client.ReadBinaryData(game, (s, bytes) => cloud = bytes));
         Assert.Equal(100f, JsonUtility.FromJson<SaveData>(Encoding.UTF8.GetString(cloud)).highScore);
+        Restart();
+        Assert.Equal("3", UiManager.instance.currencyUiList[0].text);
+        Assert.Equal("100", UiManager.instance.highScoreText.text);
     }
 
     [Fact]
     public void At1500PointsContinueResumesAfterTheCountdownWithoutTheCrashedPair()
     {
         Launch();
+        Gm.minSpawnTime = Gm.maxSpawnTime = 1f;
         StartRun();
         var car = WaitForCar();
+        var other = WaitForCar((LaneOf(car) + 1) % 3);
         Gm.score = 1500;
         var drone = SendDrone(car);
         Player.Wait(0.2f);
         Assert.True(Open("KeepPlayingOffer") && !Open("DoubleCoinsOffer"));
+        Gm.debug = false;
         string ads = Output(() => Click("Continue"));
         Assert.Contains("rewarded video", ads);
         Assert.Contains("watch_ad rewarded_ad=continue", ads);
@@ -130,6 +136,14 @@ public class RunTests : GameTest
         Player.Wait(2.1f);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(Gm.IsPaused);
+        Assert.True(other != null);
+        Assert.Equal((int)UiManager.UiSection.Play, UiManager.instance.currentUI);
+        Assert.True(Open("Pause"));
+        // One drone chain: a drone a second.
+        int drones = Gm.scoreables.Count;
+        Player.Wait(2.5f);
+        Assert.Equal(drones + 2, Gm.scoreables.Count);
+        Assert.True(Gm.GameRunning);
     }
 
     [Fact]
@@ -145,6 +159,12 @@ public class RunTests : GameTest
         Player.Wait(0.5f);
         Assert.Equal(24, Data.currency);
         Assert.True(Open("LoseScreen"));
+        Click("Retry");
+        Gm.currentRun.coinsCollected = 10;
+        Crash();
+        Click("DoubleCoins");
+        Player.Wait(0.5f);
+        Assert.Equal(44, Data.currency);
     }
 
     [Fact]
@@ -152,12 +172,17 @@ public class RunTests : GameTest
     {
         Launch();
         StartRun();
+        Player.Press(0);
+        Player.Wait(0.5f);
+        var held = Gm.lanes.Single(l => !l.isReady);
         Crash();
         Player.Wait(1f);
+        Player.Release();
         Assert.DoesNotContain("interstitial", Output(() => Click("Retry")));
         Assert.True(Gm.GameRunning);
         Assert.Equal(0f, Gm.score);
         Assert.True(Open("PlayUI"));
+        WaitForCar(Gm.lanes.IndexOf(held));
         Crash();
         Player.Wait(1f);
         Click("Home");
