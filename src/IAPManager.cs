@@ -38,10 +38,25 @@ public class IAPManager : MonoBehaviour, IStoreListener
         UnityPurchasing.Initialize(this, builder);
     }
 
-    public void BuyGold1() { Buy(gold1Id); }
-    public void BuyGold2() { Buy(gold2Id); }
-    public void BuyGold3() { Buy(gold3Id); }
-    public void BuyNoAds() { Buy(noAdsId); }
+    public void BuyGold1()
+    {
+        Buy(gold1Id);
+    }
+
+    public void BuyGold2()
+    {
+        Buy(gold2Id);
+    }
+
+    public void BuyGold3()
+    {
+        Buy(gold3Id);
+    }
+
+    public void BuyNoAds()
+    {
+        Buy(noAdsId);
+    }
 
     private void Buy(string productId)
     {
@@ -66,9 +81,18 @@ public class IAPManager : MonoBehaviour, IStoreListener
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
         string id = e.purchasedProduct.definition.id;
-        if (id == gold1Id) PlayerScript.instance.AddCoins(gold1Amount);
-        else if (id == gold2Id) PlayerScript.instance.AddCoins(gold2Amount);
-        else if (id == gold3Id) PlayerScript.instance.AddCoins(gold3Amount);
+        if (id == gold1Id)
+        {
+            PlayerScript.instance.AddCoins(gold1Amount);
+        }
+        else if (id == gold2Id)
+        {
+            PlayerScript.instance.AddCoins(gold2Amount);
+        }
+        else if (id == gold3Id)
+        {
+            PlayerScript.instance.AddCoins(gold3Amount);
+        }
         else if (id == noAdsId)
         {
             PlayerScript.instance.playerData.noAds = true;
