@@ -54,7 +54,6 @@ namespace GooglePlayGames
         class Metadata : ISavedGameMetadata
         {
             public string Filename { get; set; }
-            public bool IsOpen { get { return true; } }
         }
 
         public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
@@ -80,14 +79,13 @@ namespace GooglePlayGames
 
 namespace GooglePlayGames.BasicApi.SavedGame
 {
-    public enum SavedGameRequestStatus { Success = 1, TimeoutError = -1, InternalError = -2, AuthenticationError = -3, BadInputError = -4 }
-    public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
-    public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged }
+    public enum SavedGameRequestStatus { Success = 1, BadInputError = -4 }
+    public enum DataSource { ReadCacheOrNetwork }
+    public enum ConflictResolutionStrategy { UseLongestPlaytime }
 
     public interface ISavedGameMetadata
     {
         string Filename { get; }
-        bool IsOpen { get; }
     }
 
     public struct SavedGameMetadataUpdate

@@ -9,7 +9,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
 
         public static Camera main { get { return Host.Live<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
 
@@ -115,11 +114,7 @@ namespace UnityEngine
         public float angularDrag = 0.05f;
         public Vector3 angularVelocity;
 
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) pending += torque;
-            else angularVelocity += torque;
-        }
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode) { pending += torque; }
 
         // The engine's physics step: torque integrated over the frame, drag, and the spin cap.
         internal void Step(float dt)
@@ -162,8 +157,6 @@ namespace UnityEngine
         readonly HashSet<string> triggers = new HashSet<string>();
 
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
-        public bool GetBool(string name) { return triggers.Contains(name); }
         public void SetInteger(string name, int value) { ints[name] = value; }
         public int GetInteger(string name) { return ints.TryGetValue(name, out var v) ? v : 0; }
     }

@@ -12,15 +12,13 @@ namespace UnityEngine
         internal static float levelLoadTime;
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 
-        internal static void Reset() { timeScale = 1f; deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = levelLoadTime = 0f; }
+        internal static void Reset() { timeScale = 1f; deltaTime = time = realtimeSinceStartup = levelLoadTime = 0f; }
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
             realtimeSinceStartup += dt;
@@ -44,7 +42,6 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
 
         /// <summary>PERSISTENT_DATA_PATH points it elsewhere, so a run can start from a fresh save.</summary>
         public static string persistentDataPath
@@ -128,9 +125,9 @@ namespace UnityEngine
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
     }
 
-    public enum KeyCode { None, UpArrow, DownArrow, LeftArrow, RightArrow, Space, Escape }
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum KeyCode { UpArrow, DownArrow }
+    public enum ForceMode { Acceleration }
+    public enum HideFlags { DontSave }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }

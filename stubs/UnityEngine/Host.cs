@@ -295,6 +295,13 @@ namespace UnityEngine
 
         static void Mouse()
         {
+            // A release given before a press in the same frame ends the earlier hold first.
+            if (releasePending)
+            {
+                releasePending = mouseHeld = false;
+                if (pressed) SendAll(pressed, "OnMouseUp");
+                pressed = null;
+            }
             if (pressPending)
             {
                 pressPending = false;
@@ -308,12 +315,6 @@ namespace UnityEngine
                     var hit = Live<BoxCollider2D>().Where(c => c.enabled && c.Contains(w)).OrderBy(c => c.transform.position.z).FirstOrDefault();
                     if (hit) { pressed = hit.go; SendAll(pressed, "OnMouseDown"); }
                 }
-            }
-            if (releasePending)
-            {
-                releasePending = mouseHeld = false;
-                if (pressed) SendAll(pressed, "OnMouseUp");
-                pressed = null;
             }
         }
 

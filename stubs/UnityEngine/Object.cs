@@ -162,7 +162,6 @@ namespace UnityEngine
         {
             foreach (var c in Host.routines) if (c.owner == this && c.routine == routine) c.done = true;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopAllCoroutines() { Host.StopRoutines(this); }
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time); }
         public static void print(object message) { Debug.Log(message); }
@@ -200,7 +199,6 @@ namespace UnityEngine
 
         public Vector3 localPosition { get { return lp; } set { lp = value; } }
         public Vector3 localScale { get { return ls; } set { ls = value; } }
-        public Vector3 localEulerAngles { get { return le; } set { le = value; } }
         public Vector3 lossyScale { get { return parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls); } }
         float Angle { get { return (parentT == null ? 0f : parentT.Angle) + le.z; } }
 
@@ -239,7 +237,6 @@ namespace UnityEngine
 
         public int childCount { get { return kids.Count; } }
         public Transform GetChild(int index) { return kids[index]; }
-        public int GetSiblingIndex() { return parentT == null ? 0 : parentT.kids.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;

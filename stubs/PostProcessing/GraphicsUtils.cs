@@ -1,3 +1,4 @@
+// Stand-in for GraphicsUtils of Unity's post-processing package: Destroy destroys the object.
 namespace UnityEngine.PostProcessing
 {
     public static class GraphicsUtils
