@@ -14,7 +14,6 @@ public class PlayerScript : MonoBehaviour
     public SaveData playerData;
 
     private const string saveKey = "SaveData";
-    private byte[] cloudData;
 
     void Awake()
     {
@@ -102,19 +101,17 @@ public class PlayerScript : MonoBehaviour
             return;
         }
 
-        cloudData = Encoding.UTF8.GetBytes(SaveJson());
+        byte[] data = Encoding.UTF8.GetBytes(SaveJson());
         ISavedGameClient client = PlayGamesPlatform.Instance.SavedGame;
         client.OpenWithAutomaticConflictResolution(saveKey, DataSource.ReadCacheOrNetwork,
-            ConflictResolutionStrategy.UseLongestPlaytime, OnSavedGameOpened);
-    }
-
-    private void OnSavedGameOpened(SavedGameRequestStatus status, ISavedGameMetadata game)
-    {
-        if (status == SavedGameRequestStatus.Success)
-        {
-            SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder().Build();
-            PlayGamesPlatform.Instance.SavedGame.CommitUpdate(game, update, cloudData, OnSavedGameWritten);
-        }
+            ConflictResolutionStrategy.UseLongestPlaytime, (status, game) =>
+            {
+                if (status == SavedGameRequestStatus.Success)
+                {
+                    SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder().Build();
+                    client.CommitUpdate(game, update, data, OnSavedGameWritten);
+                }
+            });
     }
 
     private void OnSavedGameWritten(SavedGameRequestStatus status, ISavedGameMetadata game)
