@@ -92,7 +92,9 @@ public class AdmobService : MonoBehaviour
         RewardAd = RewardBasedVideoAd.Instance;
         DoubleCoinsRewardAd = RewardBasedVideoAd.Instance;
 
-        DoubleCoinsRewardAd.OnAdRewarded += HandleRewardBasedVideoRewarded;
+        // Both fields hold the one shared instance, so the handler is taken off before it is added:
+        // it runs once a reward.
+        DoubleCoinsRewardAd.OnAdRewarded -= HandleRewardBasedVideoRewarded;
         RewardAd.OnAdRewarded += HandleRewardBasedVideoRewarded;
 
         GetRewardAd();

@@ -61,16 +61,25 @@ public class TutorialManager : MonoBehaviour
     private void Start()
     {
         // GetInt returns 0 for a missing key, so on a fresh install every flag starts false.
-        slideTutorialDone = PlayerPrefs.GetInt("Tutorial") == 0 ? false : true;
+        slideTutorialDone = PlayerPrefs.GetInt("TutorialSlides") == 0 ? false : true;
         gm = GameManager.instance;
         isDone = PlayerPrefs.GetInt("Tutorial") == 0 ? false : true;
         partOneDone = PlayerPrefs.GetInt("TutorialPart1") == 0 ? false : true;
         partTwoDone = PlayerPrefs.GetInt("TutorialPart2") == 0 ? false : true;
         shopTutDone = PlayerPrefs.GetInt("ShopTutorial") == 0 ? false : true;
-        shopTutDone = shopTutDone == false ? partOneDone : false;
+        shopTutDone = shopTutDone == false ? partOneDone : true;
         GameManager.GameStart += HandleShopBtn;
         GameManager.GameEnd += HandleShopBtn;
         HandleShopBtn();
+    }
+
+    /// <summary>
+    /// The game events are static and outlive this component, so its handlers are taken off.
+    /// </summary>
+    void OnDestroy()
+    {
+        GameManager.GameStart -= HandleShopBtn;
+        GameManager.GameEnd -= HandleShopBtn;
     }
 
     /// <summary>
@@ -344,7 +353,7 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     public void ResetTutorial()
     {
-        PlayerPrefs.SetInt("Tutorial", 0);
+        PlayerPrefs.SetInt("TutorialSlides", 0);
         slideTutorialDone = false;
         isDone = false;
 
@@ -522,7 +531,7 @@ public class TutorialManager : MonoBehaviour
         Time.timeScale = 0;
         tutorialSlides[0].SetActive(true);
         slideTutorialDone = true;
-        PlayerPrefs.SetInt("Tutorial", 1);
+        PlayerPrefs.SetInt("TutorialSlides", 1);
     }
 
     /// <summary>

@@ -173,6 +173,7 @@ public class UiManager : MonoBehaviour
 			{
 				Destroy (go.gameObject);
 			}
+			toDestory.Clear ();
 		}
 	}
 
@@ -356,8 +357,9 @@ public class UiManager : MonoBehaviour
 	public void OpenUi(int uiAreaINT)
 	{
 
-        // Opening the section that is already current goes back to previousUI instead.
-        if (currentUI == uiAreaINT)
+        // Opening the section that is already current goes back to previousUI instead, unless
+        // previousUI is that section too, as at start.
+        if (currentUI == uiAreaINT && previousUI != uiAreaINT)
         {
             BackUI();
             return;
@@ -524,14 +526,15 @@ public class UiManager : MonoBehaviour
 
 
 		float duration = 2;
-		int tier = 0;
+		int tier = rm.rewardList.Count - 1;
 		int tempMod = PlayerScript.instance.playerData.totalCars;
 
-		// Picks the first tier whose range strictly contains the starting total. If none matches,
-		// including a total exactly on a boundary, tier stays 0.
+		// Picks the first tier whose range holds the starting total. A tier is paid only once the
+		// count goes past its target, so a total on a target is still in that tier. A total past
+		// every tier stays in the last one.
 		for (int i = 0; i < rm.rewardList.Count; i++)
 		{
-			if (startNum > rm.rewardList[i].startingAmount && startNum < rm.rewardList[i].targetAmount)
+			if (startNum >= rm.rewardList[i].startingAmount && startNum <= rm.rewardList[i].targetAmount)
 			{
 				tier = i;
 				break;
@@ -556,8 +559,9 @@ public class UiManager : MonoBehaviour
 			float currentNumber = (GameManager.instance.currentRun.totalCarsThisRun * (t / duration) + startNum);
 
 			// Passing a tier's targetAmount advances to the next tier. Only Coin tiers add coins
-			// and play the reward animation; other types just advance.
-			if (currentNumber > rm.rewardList[tier].targetAmount)
+			// and play the reward animation; other types just advance. The last tier has no next
+			// one, so the count runs on inside it.
+			if (currentNumber > rm.rewardList[tier].targetAmount && tier < rm.rewardList.Count - 1)
             {
                 if(rm.rewardList[tier].rewardInfo.type == RewardsManager.RewardType.Coin)
                 {
@@ -573,7 +577,7 @@ public class UiManager : MonoBehaviour
 
 
 			amount.text = "X" + rm.rewardList[tier].rewardInfo.amount;
-			_slider.value = (currentNumber - rm.rewardList[tier].startingAmount) / rm.rewardList[tier].targetAmount;
+			_slider.value = (currentNumber - rm.rewardList[tier].startingAmount) / (rm.rewardList[tier].targetAmount - rm.rewardList[tier].startingAmount);
 			_text.text = Mathf.RoundToInt (currentNumber).ToString ("F0") + "/" + rm.rewardList[tier].targetAmount;
 			yield return currentNumber;
 		}

@@ -95,6 +95,27 @@ public class RuleTests : GameTest
         Assert.Equal("16/30", LoseScreenScript.instance.totalCarsText.text);
         Assert.Equal("X10", LoseScreenScript.instance.rewardAmountText.text);
         Assert.Equal(16, Data.totalCars);
+
+        void Run(int cars)
+        {
+            Click("Retry");
+            Gm.currentRun.totalCarsThisRun = cars;
+            Crash();
+            Player.Wait(3.5f);
+        }
+        // A total on a tier's target is still in that tier: the next run pays it, and only it.
+        Run(14);
+        Assert.Equal(30, Data.totalCars);
+        Assert.Equal(5, Data.currency);
+        Run(2);
+        Assert.Equal(15, Data.currency);
+        Assert.Equal("32/60", LoseScreenScript.instance.totalCarsText.text);
+        // Past the last tier's target the count runs on in that tier, and pays nothing again.
+        Data.totalCars = 100001;
+        Run(5);
+        Assert.Equal(15, Data.currency);
+        Assert.Equal("100006/100000", LoseScreenScript.instance.totalCarsText.text);
+        Assert.Equal(100006, Data.totalCars);
     }
 
     [Fact]

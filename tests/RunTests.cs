@@ -16,6 +16,9 @@ public class RunTests : GameTest
         Assert.False(Open("Splash"));
         Assert.Equal((int)UiManager.UiSection.MainMenu, UiManager.instance.currentUI);
         Assert.True(Open("Play") && Open("Tutorial"));
+        // Section 1 is both the current and the previous section at start.
+        UiManager.instance.OpenUi((int)UiManager.UiSection.MainMenu);
+        Assert.True(Open("MainMenu") && Open("Play"));
     }
 
     [Fact]
@@ -36,6 +39,13 @@ public class RunTests : GameTest
         float y = car.transform.position.y;
         Player.Wait(1f);
         Assert.True(car.transform.position.y > y);
+        // The slides are kept apart from the whole tutorial: the shop stays hidden until that is
+        // done, and the slides are not shown again.
+        Restart();
+        Assert.False(Open("Shop"));
+        Click("Play");
+        Assert.False(Open("Slide0"));
+        Assert.True(Gm.GameRunning);
     }
 
     [Fact]
@@ -128,7 +138,7 @@ public class RunTests : GameTest
         Gm.debug = false;
         string ads = Output(() => Click("Continue"));
         Assert.Contains("rewarded video", ads);
-        Assert.Contains("watch_ad rewarded_ad=continue", ads);
+        Assert.Single(ads.Split('\n'), line => line.Contains("watch_ad rewarded_ad=continue"));
         Player.Wait(1f);
         Assert.True(Gm.GameRunning && Gm.IsPaused);
         Assert.Equal(0f, Time.timeScale);
