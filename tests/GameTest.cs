@@ -40,9 +40,10 @@ public abstract class GameTest : IDisposable
         Launch();
     }
 
-    /// <summary>A player who has seen the slides, so the main menu shows the shop.</summary>
+    /// <summary>A player who has seen the slides and done the tutorial, so the main menu shows the shop.</summary>
     protected static void LaunchReturning()
     {
+        PlayerPrefs.SetInt("TutorialSlides", 1);
         PlayerPrefs.SetInt("Tutorial", 1);
         PlayerPrefs.Save();
         Launch();
