@@ -62,6 +62,7 @@ public class PowerUpManager : MonoBehaviour
     float randomFloat;
 
     IEnumerator shieldRoutine;
+    IEnumerator multiplierRoutine;
 
     public bool isAllowed = true;
 
@@ -155,6 +156,10 @@ public class PowerUpManager : MonoBehaviour
         // StartSpawner is unsubscribed here, but this class only subscribes GameStart.
         GameManager.GameStart -= StartSpawner;
         StopAllCoroutines();
+        // The shield and multiplier timers are stopped with the rest, so both end here.
+        CarShielding(false);
+        scoreMultiplierActive = false;
+        carAlpha = 0;
 
         PowerupScript[] pws = GameObject.FindObjectsOfType<PowerupScript>();
         foreach (var pw in pws)
@@ -217,14 +222,13 @@ public class PowerUpManager : MonoBehaviour
     {
         //Implements a delay if a particle effect is spawned so that both don't spawn at the same time.
         float time = 0;
-        // powerupDelay is reduced each frame while time also counts up, so the wait lasts about
-        // half the stored delay, e.g. 10 s of delay pauses for about 5 s.
+        // Waits the whole stored delay, including any added meanwhile, and then uses it up.
         while (time < powerupDelay)
         {
-            powerupDelay -= Time.deltaTime;
             yield return null;
             time += Time.deltaTime;
         }
+        powerupDelay = 0;
 
         yield return new WaitForSeconds(powerupIntervals);
 
@@ -515,7 +519,13 @@ public class PowerUpManager : MonoBehaviour
 
     public void ActivateScoreMultiplier()
     {
-        StartCoroutine(ScoreMultiplierRoutine());
+        // A new multiplier replaces the running timer.
+        if (multiplierRoutine != null)
+        {
+            StopCoroutine(multiplierRoutine);
+        }
+        multiplierRoutine = ScoreMultiplierRoutine();
+        StartCoroutine(multiplierRoutine);
     }
 
     IEnumerator ScoreMultiplierRoutine()
@@ -524,7 +534,7 @@ public class PowerUpManager : MonoBehaviour
         //these values are level dependant
         scoreMultDuration = GetPowerupById(3).levelInfo[GetPowerupById(3).lvl].duration;
         // The multiplier is set to 2 for the level's duration; calling this again adds delay and
-        // runs a second routine alongside the first.
+        // another bonus, and this routine starts over.
         gm.ModifyScoreMultiplier(scoreMultDuration, 1);
         carAlpha = 1;
         scoreMultiplierActive = true;

@@ -28,8 +28,7 @@ public class PowerupScript : MonoBehaviour {
     }
 
     /// <summary>
-    /// Lifetime comes from the manager by id; SPARETIRE sets none, so timeAlive stays 0 and Destroy
-    /// with 0 removes the pickup at the end of this frame.
+    /// Lifetime comes from the manager by id.
     /// </summary>
     void Start() {
         aud = GetComponent<AudioSource>();
@@ -40,6 +39,7 @@ public class PowerupScript : MonoBehaviour {
                 timeAlive = pm.GetDurationById(1);
                 break;
             case Powerup.SPARETIRE:
+                timeAlive = pm.GetDurationById(2);
                 break;
             case Powerup.SCOREMULTIPLIER2X:
                 timeAlive = pm.GetDurationById(3);
@@ -61,8 +61,8 @@ public class PowerupScript : MonoBehaviour {
     /// </summary>
     public IEnumerator StartTimer() {
         PowerUpManager pm = PowerUpManager.instance;
-        // Instantiating new GameObject() clones it, so the original also stays in the scene root.
-        timerGo = Instantiate(new GameObject(), UiManager.instance.transform);
+        timerGo = new GameObject();
+        timerGo.transform.SetParent(UiManager.instance.transform, false);
 
         timerGo.name = "timerGoForpowerup";
         timerGo.AddComponent<RectTransform>();
@@ -89,7 +89,7 @@ public class PowerupScript : MonoBehaviour {
         if (pickupSound != null) {
             // The sound lives on its own object so it keeps playing after this pickup is
             // destroyed.
-            GameObject tempGo = Instantiate(new GameObject());
+            GameObject tempGo = new GameObject();
             tempGo.name = "poweruppickupSound";
             tempGo.AddComponent<AudioSource>();
             AudioSource aud = tempGo.GetComponent<AudioSource>();

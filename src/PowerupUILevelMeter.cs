@@ -27,7 +27,7 @@ public class PowerupUILevelMeter : MonoBehaviour
 	{
 		// Each block is a child whose first child is its lit mark. counter is the next block to
 		// light, and a block that is already lit is neither relit nor counted.
-		if (counter <= blockGos.Count && !transform.GetChild(counter).GetChild(0).gameObject.activeInHierarchy)
+		if (counter < blockGos.Count && !transform.GetChild(counter).GetChild(0).gameObject.activeInHierarchy)
 		{
 			Debug.Log("Block Activated");
 			transform.GetChild(counter).GetChild(0).gameObject.SetActive(true);
