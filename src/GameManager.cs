@@ -136,6 +136,8 @@ public class GameManager : MonoBehaviour
 
     private IEnumerator pauseRoutine;
 
+    private IEnumerator eventRoutine;
+
     private TutorialManager tm;
 
     private int alreadyAwardedCoins;
@@ -187,7 +189,10 @@ public class GameManager : MonoBehaviour
 
     private void GMGameEnd()
     {
-        StopCoroutine(FireEventRoutine());
+        if (eventRoutine != null)
+        {
+            StopCoroutine(eventRoutine);
+        }
     }
 
     private void SpawnCars()
@@ -237,7 +242,8 @@ public class GameManager : MonoBehaviour
             // StartGame resets it to 1.
             currentEventMod += em.eventValue;
             em.TotalChance = em.eventChance * em.eventModifier * currentEventMod;
-            StartCoroutine(FireEventRoutine());
+            eventRoutine = FireEventRoutine();
+            StartCoroutine(eventRoutine);
         }
     }
 
@@ -314,15 +320,20 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// The bonus is additive and overlapping calls stack, e.g. 1 + 1 + 0.5 = 2.5. Each call removes
-    /// only its own amount when its time ends.
+    /// only its own amount when its time ends, and only in the run that it was given in: a new run
+    /// starts from a modifier of 1.
     /// </summary>
     private IEnumerator ModifyScoreForTime(float time, float amount)
     {
+        RunReport run = currentRun;
         scoreMultiplierActive = true;
         scoreModifier += amount;
         yield return new WaitForSeconds(time);
-        scoreModifier -= amount;
-        scoreMultiplierActive = false;
+        if (run == currentRun)
+        {
+            scoreModifier -= amount;
+            scoreMultiplierActive = scoreModifier != 1f;
+        }
     }
 
     public void CameraShake()
@@ -367,12 +378,13 @@ public class GameManager : MonoBehaviour
             runNum++;
 
             PowerUpManager.instance.isAllowed = true;
-            em.TotalChance = em.eventChance * em.eventModifier * currentEventMod;
             currentEventMod = 1f;
+            em.TotalChance = em.eventChance * em.eventModifier * currentEventMod;
             AdmobService.instance.GetRewardAd();
             alreadyAwardedCoins = 0;
             tm.worldOverlay.SetActive(false);
             scoreModifier = 1f;
+            scoreMultiplierActive = false;
             canContiniue = true;
             canDoubleCoins = true;
             tm.inputAllowed = true;
@@ -422,6 +434,7 @@ public class GameManager : MonoBehaviour
     public void StartTutorial()
     {
         scoreModifier = 1f;
+        scoreMultiplierActive = false;
         currentRun = new RunReport();
         GameRunning = false;
         ClearGame();

@@ -101,15 +101,14 @@ public class LaneScript: MonoBehaviour
     }
 
     /// <summary>
-    /// If another call lands before this one ends, the second call saves the already raised speed
-    /// and puts that back, so the lane can be left faster than it began.
+    /// Each call takes off only its own amount when it ends, so overlapping calls leave the lane
+    /// at the speed it would have without them.
     /// </summary>
     IEnumerator AddLaneSpeedRoutine(float amount, float duration)
     {
-        float temp = carSpeed;
         carSpeed += amount;
         yield return new WaitForSeconds(duration);
-        carSpeed = temp;
+        carSpeed -= amount;
     }
 
     public void GameStart()
@@ -262,7 +261,7 @@ public class LaneScript: MonoBehaviour
     IEnumerator StartSpawning()
     {
         // If the lane is blocked, SpawnCar is tried again once after 0.1 s. After that the routine
-        // waits the interval plus up to 1 s and restarts as a new coroutine.
+        // waits the interval plus up to 1 s and restarts as a new coroutine, kept in Spawner.
         if(isReady && carsInsideTrigger.Count == 0)
         {
             SpawnCar();
@@ -275,7 +274,8 @@ public class LaneScript: MonoBehaviour
 
         yield return new WaitForSeconds(spawnInterval + Random.Range(0f, 1f));
 
-        StartCoroutine(StartSpawning());
+        Spawner = StartSpawning();
+        StartCoroutine(Spawner);
 
     }
 
@@ -353,9 +353,11 @@ public class LaneScript: MonoBehaviour
 
     public void StopSpawning()
     {
-        // This passes a new iterator, not the one that is running, so an existing StartSpawning
-        // loop is not stopped.
-        StopCoroutine(StartSpawning());
+        // Spawner holds the running spawn loop.
+        if (Spawner != null)
+        {
+            StopCoroutine(Spawner);
+        }
     }
 
     void OnMouseDown()

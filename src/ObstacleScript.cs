@@ -39,8 +39,7 @@ public class ObstacleScript : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // The handler is never removed here, so a destroyed obstacle stays subscribed to the
-        // static GameEnd event.
+        // OnDestroy takes this off the static GameEnd event again.
         GameManager.GameEnd += GameEnd;
         rightSide = transform.position.x > 0 ? true : false;
 
@@ -187,6 +186,7 @@ public class ObstacleScript : MonoBehaviour
 
     private void OnDestroy()
     {
+        GameManager.GameEnd -= GameEnd;
         if(pointerInstance)
         {
             Destroy(pointerInstance);

@@ -73,7 +73,7 @@ public class SpawnManager : MonoBehaviour
 
     public void SpawnDrone(float speed)
     {
-        spawnerList[Random.Range(0, spawnerList.Count)].SpawnScoreable();
+        spawnerList[Random.Range(0, spawnerList.Count)].SpawnScoreable(speed);
     }
 
     void OnEnable()

@@ -54,9 +54,9 @@ public class Spawner : MonoBehaviour {
             Debug.LogError("GetRandomSpawnPoint Has 0 Points");
         } else {
             int randomInt = Random.Range(0, spawnPoints.Count);
-            if (otherSpawner.lastSpawned) {
-                // This loops forever if every point matches the last point or the other spawner's
-                // row, for example with a single point.
+            // Draws again while the point is this spawner's last one or on the other spawner's last
+            // row. When no point is free of both, as with a single point, the first draw stands.
+            if (otherSpawner.lastSpawned && spawnPoints.Exists(p => p != lastSpawned && p.transform.position.y != otherSpawner.lastSpawned.transform.position.y)) {
                 while (lastSpawned == spawnPoints[randomInt] || otherSpawner.lastSpawned.transform.position.y == spawnPoints[randomInt].transform.position.y) {
                     randomInt = Random.Range(0, spawnPoints.Count);
                 }

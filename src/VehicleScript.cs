@@ -47,11 +47,11 @@ public class VehicleScript : MonoBehaviour {
     private TutorialManager tm;
     AudioSource aud;
     private bool routeFinished;
+    private bool isBoosted;
 
     // Start is called before the first frame update
     void Start() {
-        // This subscription is never removed; the static event keeps a reference after the car is
-        // destroyed.
+        // OnDestroy takes this off the static event again.
         GameManager.GameEnd += GameEnd;
         int randomInt = Random.Range(0, audioList.Count);
         aud = GetComponent<AudioSource>();
@@ -186,6 +186,7 @@ public class VehicleScript : MonoBehaviour {
                 break;
             // Downward cars move at full speed at once, with no ramp.
             case LaneScript.Direction.DOWN:
+                currentSpeed = speed;
                 transform.Translate(Vector2.down * Time.deltaTime * speed);
                 break;
         }
@@ -251,8 +252,7 @@ public class VehicleScript : MonoBehaviour {
 
         float finalBrakeTime = brakeTime;
         finalBrakeTime += WeatherManager.instance.currentWeather.brakeModifier;
-        // The yield is inside the GameRunning check, so if the game stops mid-brake this loop
-        // spins in one frame and hangs.
+        // As in Accelerate, time still counts while the game is not running.
         for (float t = 0; t < finalBrakeTime; t += Time.deltaTime) {
             if (gm.GameRunning) {
                 switch (direction) {
@@ -264,12 +264,11 @@ public class VehicleScript : MonoBehaviour {
                         break;
                 }
 
-                // Volume rises as the car slows, going from 0 to 1.
-                aud.volume = t / finalBrakeTime;
-
-                yield return 0;
+                // Volume falls from where it was to 0 as the car slows.
+                aud.volume = Mathf.Lerp(audVol, 0, t / finalBrakeTime);
 
             }
+            yield return 0;
         }
 
         isMaxSpeed = false;
@@ -283,6 +282,7 @@ public class VehicleScript : MonoBehaviour {
             tm = TutorialManager.instance;
         }
         StopAllCoroutines();
+        GameManager.GameEnd -= GameEnd;
         if (ls.vehicleList.Contains(this)) {
             ls.vehicleList.Remove(this);
         }
@@ -297,7 +297,10 @@ public class VehicleScript : MonoBehaviour {
         shieldGo.SetActive(state);
     }
     public void DoubleTapBoost() {
-        StartCoroutine(Boost());
+        // A car that is already boosted keeps the boost it has.
+        if (!isBoosted) {
+            StartCoroutine(Boost());
+        }
     }
 
     /// <summary>
@@ -305,6 +308,7 @@ public class VehicleScript : MonoBehaviour {
     /// throws.
     /// </summary>
     IEnumerator Boost() {
+        isBoosted = true;
         boostFxGo.GetComponent<ParticleSystem>().Play();
         Debug.Log("Boosting Car");
         tm.hasBoosted = true;
@@ -313,12 +317,11 @@ public class VehicleScript : MonoBehaviour {
         // maxSpeedTime 0 makes a new Accelerate finish at once during the boost.
         maxSpeedTime = 0;
         speed *= gm.doubletapMultiplier;
-        // A second boost before this ends saves the boosted speed, so the car ends up boosted for
-        // good.
         yield return new WaitForSeconds(gm.doubleTapDurations);
         speed = tempSpeed;
         boostFxGo.GetComponent<ParticleSystem>().Stop();
         maxSpeedTime = maxSpeedTemp;
+        isBoosted = false;
     }
     void GameEnd() {
         // Plays the end animation only if the game was still running when the event fired.

@@ -73,8 +73,7 @@ public class WeatherManager : MonoBehaviour {
         StartCoroutine(counter);
     }
     /// <summary>
-    /// Fades the alpha from 0 to 1 over weatherSwitchSpeed; the last frame may stop just short of
-    /// 1.
+    /// Fades the alpha from 0 to 1 over weatherSwitchSpeed, and ends on 1.
     /// </summary>
     IEnumerator ShowGraphics(SpriteRenderer sr) {
         for (float t = 0; t < weatherSwitchSpeed; t += Time.deltaTime) {
@@ -84,6 +83,9 @@ public class WeatherManager : MonoBehaviour {
             sr.color = col;
             yield return null;
         }
+        Color shown = sr.color;
+        shown.a = 1;
+        sr.color = shown;
     }
     IEnumerator HideGraphics(SpriteRenderer sr) {
         for (float t = 0; t < weatherSwitchSpeed; t += Time.deltaTime) {
@@ -93,6 +95,9 @@ public class WeatherManager : MonoBehaviour {
             sr.color = col;
             yield return null;
         }
+        Color hidden = sr.color;
+        hidden.a = 0;
+        sr.color = hidden;
     }
 
 

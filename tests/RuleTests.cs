@@ -66,6 +66,18 @@ public class RuleTests : GameTest
         Assert.Equal(1.5f, Gm.scoreModifier);
         Player.Wait(2f);
         Assert.Equal(1f, Gm.scoreModifier);
+        // A multiplier that a run ends with is gone from the next run and takes nothing off it.
+        var car = WaitForCar();
+        Pm.ActivateScoreMultiplier();
+        SendDrone(car);
+        Player.Wait(1f);
+        Click("Retry");
+        Assert.False(Gm.scoreMultiplierActive || Pm.scoreMultiplierActive);
+        Assert.Equal(0f, Pm.carAlpha);
+        Pm.ActivateScoreMultiplier();
+        Player.Wait(4.5f);
+        Assert.Equal(2f, Gm.scoreModifier);
+        Assert.True(Gm.scoreMultiplierActive);
     }
 
     [Fact]

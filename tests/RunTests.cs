@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi.SavedGame;
@@ -97,6 +98,17 @@ public class RunTests : GameTest
         Assert.True(lane.boostReady);
         Player.DoubleTap(LaneOf(car));
         Assert.Equal(speed * 2, car.speed);
+        // A lane that recharges before its boost ends does not boost a boosted car again.
+        Gm.boostRechargeTime = 0.3f;
+        Player.Wait(3f);
+        car = WaitForCar();
+        speed = car.speed;
+        Player.DoubleTap(LaneOf(car));
+        Player.Wait(0.4f);
+        Player.DoubleTap(LaneOf(car));
+        Assert.Equal(speed * 2, car.speed);
+        Player.Wait(1f);
+        Assert.Equal(speed, car.speed);
     }
 
     [Fact]
@@ -190,6 +202,9 @@ public class RunTests : GameTest
         Player.Release();
         Assert.DoesNotContain("interstitial", Output(() => Click("Retry")));
         Assert.True(Gm.GameRunning);
+        // The cars and the drone that the new run cleared away are off the static GameEnd event.
+        var gameEnd = (System.Delegate)typeof(GameManager).GetField("GameEnd", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Assert.DoesNotContain(gameEnd.GetInvocationList(), handler => handler.Target is Object o && !o);
         Assert.Equal(0f, Gm.score);
         Assert.True(Open("PlayUI"));
         WaitForCar(Gm.lanes.IndexOf(held));
