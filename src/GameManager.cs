@@ -178,6 +178,14 @@ public class GameManager : MonoBehaviour
         GameEnd += GMGameEnd;
     }
 
+    /// <summary>
+    /// The game events are static and outlive this component, so its handler is taken off.
+    /// </summary>
+    private void OnDestroy()
+    {
+        GameEnd -= GMGameEnd;
+    }
+
     private void Update()
     {
         if (GameRunning)

@@ -89,6 +89,14 @@ public class PowerUpManager : MonoBehaviour
 
     }
 
+    // The game events are static and outlive this component, so the handlers that Start added
+    // are taken off.
+    void OnDestroy()
+    {
+        GameManager.GameStart -= GameStart;
+        GameManager.GameEnd -= StopSpawner;
+    }
+
     public void SyncPlayerPowerupInfo()
     {
         // instance normally refers to this same manager, so each entry is matched with itself and
