@@ -115,7 +115,7 @@ public class TutorialManager : MonoBehaviour
     /// With reset false, other overlays keep their state and only overlay num is turned on. A num
     /// outside the list turns nothing on.
     /// </summary>
-    public void ActivateOveraly(int num, bool reset = true)
+    public void ActivateOverlay(int num, bool reset = true)
     {
         for (int i = 0; i < overlays.Count; i++)
         {
@@ -159,7 +159,7 @@ public class TutorialManager : MonoBehaviour
                 // Counts scaled seconds, so this wait stretches if time is already slowed.
                 yield return new WaitForSeconds(3f);
                 inputAllowed = true;
-                ActivateOveraly(0);
+                ActivateOverlay(0);
                 SlowGame();
                 worldOverlay.SetActive(true);
 
@@ -170,7 +170,7 @@ public class TutorialManager : MonoBehaviour
 
                 SlowGame();
                 worldOverlay.SetActive(true);
-                ActivateOveraly(1);
+                ActivateOverlay(1);
 
 
                 break;
@@ -192,7 +192,7 @@ public class TutorialManager : MonoBehaviour
                 boostCar.carGraphic.sortingOrder = 46;
 
                 SlowGame();
-                ActivateOveraly(2);
+                ActivateOverlay(2);
                 worldOverlay.SetActive(true);
 
 
@@ -211,7 +211,7 @@ public class TutorialManager : MonoBehaviour
                 }
                 SlowGame();
                 worldOverlay.SetActive(true);
-                ActivateOveraly(3);
+                ActivateOverlay(3);
 
 
 
@@ -231,7 +231,7 @@ public class TutorialManager : MonoBehaviour
 
                 SlowGame();
                 worldOverlay.SetActive(true);
-                ActivateOveraly(4);
+                ActivateOverlay(4);
 
                 // Part one is saved here, before the player taps through the overlay.
                 partOneDone = true;
@@ -243,7 +243,7 @@ public class TutorialManager : MonoBehaviour
             case 5:
                 SlowGame();
                 worldOverlay.SetActive(true);
-                ActivateOveraly(5);
+                ActivateOverlay(5);
                 shopTutDone = false;
 
 
@@ -253,7 +253,7 @@ public class TutorialManager : MonoBehaviour
                 gm.canContiniue = false;
                 Debug.Log("HERE !");
                 SlowGame();
-                ActivateOveraly(6);
+                ActivateOverlay(6);
                 worldOverlay.SetActive(true);
                 ls.tutOverlay.SetActive(true);
                 if (ls.tutOverlay.activeInHierarchy) Debug.Log("Is Active in hieratchy");
@@ -302,7 +302,7 @@ public class TutorialManager : MonoBehaviour
                     {
                         Time.timeScale = 0f;
 
-                        ActivateOveraly(0);
+                        ActivateOverlay(0);
                         worldOverlay.SetActive(true);
                         gm.lanes[1].vehicleList[0].speed = 0f;
                     }
