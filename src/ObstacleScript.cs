@@ -41,7 +41,7 @@ public class ObstacleScript : MonoBehaviour
     {
         // OnDestroy takes this off the static GameEnd event again.
         GameManager.GameEnd += GameEnd;
-        rightSide = transform.position.x > 0 ? true : false;
+        rightSide = transform.position.x > 0;
 
         tm = TutorialManager.instance;
 

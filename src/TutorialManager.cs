@@ -61,13 +61,13 @@ public class TutorialManager : MonoBehaviour
     private void Start()
     {
         // GetInt returns 0 for a missing key, so on a fresh install every flag starts false.
-        slideTutorialDone = PlayerPrefs.GetInt("TutorialSlides") == 0 ? false : true;
+        slideTutorialDone = PlayerPrefs.GetInt("TutorialSlides") != 0;
         gm = GameManager.instance;
-        isDone = PlayerPrefs.GetInt("Tutorial") == 0 ? false : true;
-        partOneDone = PlayerPrefs.GetInt("TutorialPart1") == 0 ? false : true;
-        partTwoDone = PlayerPrefs.GetInt("TutorialPart2") == 0 ? false : true;
-        shopTutDone = PlayerPrefs.GetInt("ShopTutorial") == 0 ? false : true;
-        shopTutDone = shopTutDone == false ? partOneDone : true;
+        isDone = PlayerPrefs.GetInt("Tutorial") != 0;
+        partOneDone = PlayerPrefs.GetInt("TutorialPart1") != 0;
+        partTwoDone = PlayerPrefs.GetInt("TutorialPart2") != 0;
+        shopTutDone = PlayerPrefs.GetInt("ShopTutorial") != 0;
+        shopTutDone = shopTutDone || partOneDone;
         GameManager.GameStart += HandleShopBtn;
         GameManager.GameEnd += HandleShopBtn;
         HandleShopBtn();
