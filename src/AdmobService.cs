@@ -151,8 +151,6 @@ public class AdmobService : MonoBehaviour
 
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
     {
-        string type = args.Type;
-        double amount = args.Amount;
         UiManager.instance.DebugMsg(adCode.ToString());
 
         // adCode must be set before the ad is shown: 1 continues the run, 2 doubles coins, and any

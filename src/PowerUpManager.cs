@@ -213,7 +213,6 @@ public class PowerUpManager : MonoBehaviour
                 PowerupInfo pwu = GetPowerupById(4);
                 GameObject powerUpGo = Instantiate(pwu.go, gm.lanes[index].transform);
                 powerUpGo.transform.position = position;
-                PowerupScript ps = powerUpGo.GetComponent<PowerupScript>();
             }
             else
             {
@@ -242,19 +241,16 @@ public class PowerUpManager : MonoBehaviour
 
         if (isAllowed)
         {
-            PowerupInfo pwu;
-
             int index = Random.Range(0, gm.lanes.Count);
             // Random.Range(-4, 4) with ints gives whole y values from -4 to 3.
             Vector2 position = new Vector2(gm.lanes[index].transform.position.x, Random.Range(-4, 4));
 
-            pwu = GetNonCoinPowerupInfo();
+            PowerupInfo pwu = GetNonCoinPowerupInfo();
 
             if(pwu != null)
             {
                 GameObject powerUpGo = Instantiate(pwu.go, gm.lanes[index].transform);
                 powerUpGo.transform.position = position;
-                PowerupScript ps = powerUpGo.GetComponent<PowerupScript>();
             }
         }
 
@@ -411,8 +407,6 @@ public class PowerUpManager : MonoBehaviour
 
         //Powerup Logic
         shieldActive = state;
-
-        List<VehicleScript> carList = new List<VehicleScript>();
 
         for (int i = 0; i < gm.lanes.Count; i++)
         {

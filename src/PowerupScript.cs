@@ -60,7 +60,6 @@ public class PowerupScript : MonoBehaviour {
     /// timeAlive, e.g. 5 s gives fill 0.5 at 2.5 s.
     /// </summary>
     public IEnumerator StartTimer() {
-        PowerUpManager pm = PowerUpManager.instance;
         timerGo = new GameObject();
         timerGo.transform.SetParent(UiManager.instance.transform, false);
 

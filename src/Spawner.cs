@@ -22,8 +22,7 @@ public class Spawner : MonoBehaviour {
     }
     public void SpawnScoreable() {
         if (!gm.debug) {
-            GameObject tempCarGo;
-            tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
+            GameObject tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
             tempCarGo.transform.position = GetRandomSpawnPoint();
             ObstacleScript tempScript = tempCarGo.GetComponent<ObstacleScript>();
             // Speed is within ±20% of the current speed, e.g. 10 gives 8 to 12, then clamped to
@@ -75,8 +74,7 @@ public class Spawner : MonoBehaviour {
         ObstacleScript tempScript = null;
         if (!gm.debug) {
 
-            GameObject tempCarGo;
-            tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
+            GameObject tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
             tempCarGo.transform.position = GetRandPos();
             tempScript = tempCarGo.GetComponent<ObstacleScript>();
             tempScript.speed = Random.Range(gm.currentSpeed - gm.currentSpeed / 5,
@@ -99,8 +97,7 @@ public class Spawner : MonoBehaviour {
     /// </summary>
     public void SpawnScoreable(float speed) {
         if (!gm.debug) {
-            GameObject tempCarGo;
-            tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
+            GameObject tempCarGo = Instantiate(scoreables[Random.Range(0, scoreables.Length)]);
             tempCarGo.transform.position = GetRandPos();
             tempCarGo.GetComponent<ObstacleScript>().speed = speed;
             gm.scoreables.Add(tempCarGo);

@@ -232,7 +232,6 @@ public class UiManager : MonoBehaviour
 			PowerupUILevelMeter ld = meterGo.transform.GetComponentInChildren<PowerupUILevelMeter> ();
 			ld.ActivateBlock ();
 
-			Transform tempTransform = meterGo.transform.parent;
 			ld.unlockBtn.SetActive (false);
 			ld.buyBtn.SetActive (true);
 			// A newly unlocked powerup starts at level 0, so the first upgrade price comes from
@@ -517,17 +516,14 @@ public class UiManager : MonoBehaviour
 		// are the ones used.
 		yield return new WaitForSeconds (.05f);
 		 
-		int startNum = 0;
-		startNum = PlayerScript.instance.playerData.totalCars;
+		int startNum = PlayerScript.instance.playerData.totalCars;
 		float targetNum = startNum + GameManager.instance.currentRun.totalCarsThisRun;
 
 		RewardsManager rm = RewardsManager.instance;
-		int playerTotalCars = PlayerScript.instance.playerData.totalCars;
 
 
 		float duration = 2;
 		int tier = rm.rewardList.Count - 1;
-		int tempMod = PlayerScript.instance.playerData.totalCars;
 
 		// Picks the first tier whose range holds the starting total. A tier is paid only once the
 		// count goes past its target, so a total on a target is still in that tier. A total past

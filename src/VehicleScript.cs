@@ -198,7 +198,6 @@ public class VehicleScript : MonoBehaviour {
     IEnumerator Accelerate() {
         AudioSource aud = GetComponent<AudioSource>();
 
-        float audVol = aud.volume;
         isMaxSpeed = false;
         isBraking = false;
         if (brakeRoutine != null) {
