@@ -53,7 +53,7 @@ public class UiManager : MonoBehaviour
 	PlayerScript ps;
 	PowerUpManager pm;
 
-	List<GameObject> toDestory = new List<GameObject> ();
+	List<GameObject> toDestroy = new List<GameObject> ();
 
 	// Use this for initialization
 	void Awake () 
@@ -124,7 +124,7 @@ public class UiManager : MonoBehaviour
 	void CreateShopItem (PowerupInfo _powerupInfo)
 	{
 		GameObject tempGo = Instantiate (shopItemPrefab, shopContainer.transform);
-		toDestory.Add (tempGo);
+		toDestroy.Add (tempGo);
 		tempGo.transform.Find ("Description").GetChild (0).GetComponent<Text> ().text = "<b>" + _powerupInfo.Title + "</b> \n" + _powerupInfo.description;
 		Text amount = tempGo.transform.Find ("AmountBackround").Find ("Amount").GetComponent<Text> ();
 
@@ -167,13 +167,13 @@ public class UiManager : MonoBehaviour
 
 	public void DestroyShopItems ()
 	{
-		if (toDestory.Count > 0)
+		if (toDestroy.Count > 0)
 		{
-			foreach (GameObject go in toDestory)
+			foreach (GameObject go in toDestroy)
 			{
-				Destroy (go.gameObject);
+				Destroy (go);
 			}
-			toDestory.Clear ();
+			toDestroy.Clear ();
 		}
 	}
 
