@@ -305,10 +305,10 @@ public static class Scenes
         var runCoins = Label("RunCoins", hud, "0");
 
         var main = Ui("MainMenu", ct);
-        var play = Btn("Play", main, () => ui.OpenUi(4), gm.StartGame);
-        Btn("Tutorial", main, () => ui.OpenUi(4), tm.StartTutorial);
-        var shopBtn = Btn("Shop", main, () => ui.OpenUi(2), ui.PopulateShop);
-        Btn("Options", main, () => ui.OpenUi(3));
+        var play = Btn("Play", main, () => ui.OpenUi((int)UiManager.UiSection.Play), gm.StartGame);
+        Btn("Tutorial", main, () => ui.OpenUi((int)UiManager.UiSection.Play), tm.StartTutorial);
+        var shopBtn = Btn("Shop", main, () => ui.OpenUi((int)UiManager.UiSection.Shop), ui.PopulateShop);
+        Btn("Options", main, () => ui.OpenUi((int)UiManager.UiSection.Options));
         Btn("Leaderboard", main, ui.ShowLeaderboardUi);
         Btn("Achievements", main, ui.ShowAchievementUi);
         Btn("Debug", main, ui.ToggleDebugMenu);
@@ -362,10 +362,10 @@ public static class Scenes
         lss.rewardSlider = Ui("RewardBar", lose.transform).AddComponent<Slider>();
         lss.rewardAmountText = Label("RewardAmount", lose);
         lss.rewardImage = Ui("RewardImage", lose.transform).AddComponent<Image>();
-        Btn("Retry", lose, () => gm.RunEnd(true), () => ui.OpenUi(4));
-        Btn("Home", lose, () => gm.RunEnd(false), () => ui.OpenUi(1));
+        Btn("Retry", lose, () => gm.RunEnd(true), () => ui.OpenUi((int)UiManager.UiSection.Play));
+        Btn("Home", lose, () => gm.RunEnd(false), () => ui.OpenUi((int)UiManager.UiSection.MainMenu));
         lss.tutOverlay = Ui("LoseTutorialOverlay", lose.transform, false);
-        lss.continiueBtn = Btn("TutorialShop", lss.tutOverlay, () => ui.OpenUi(2), ui.PopulateShop, () => tm.HandleTutorial(7)).gameObject;
+        lss.continiueBtn = Btn("TutorialShop", lss.tutOverlay, () => ui.OpenUi((int)UiManager.UiSection.Shop), ui.PopulateShop, () => tm.HandleTutorial(7)).gameObject;
         var reward = Ui("Reward", lose.transform);
         Set(ui, "rewardAnim", reward.AddComponent<Animator>());
         Set(ui, "rewardImg", reward.AddComponent<Image>());

@@ -36,8 +36,8 @@ public class UiManager : MonoBehaviour
 	private List<GameObject> playUiList;
     [SerializeField]
 	List<List<GameObject>> ListOfLists;
-	public int currentUI = 1;
-	public int previousUI = 1;
+	public int currentUI = (int)UiSection.MainMenu;
+	public int previousUI = (int)UiSection.MainMenu;
     [SerializeField]
 	Text debugMenuText;
     [SerializeField]
