@@ -693,7 +693,6 @@ public class GameManager : MonoBehaviour
         Time.timeScale = 1;
         unPauseOverlay.SetActive(false);
         unpauseCounter.gameObject.SetActive(false);
-        unpauseCounter.gameObject.SetActive(false);
         UiManager.instance.OpenUi((int)UiManager.UiSection.Play);
         IsPaused = false;
     }

@@ -517,7 +517,6 @@ public class UiManager : MonoBehaviour
 		yield return new WaitForSeconds (.05f);
 		 
 		int startNum = PlayerScript.instance.playerData.totalCars;
-		float targetNum = startNum + GameManager.instance.currentRun.totalCarsThisRun;
 
 		RewardsManager rm = RewardsManager.instance;
 
