@@ -470,13 +470,13 @@ public class PowerUpManager : MonoBehaviour
         return powerupInfo;
     }
 
-    public PowerupInfo GetPowerupById(int pn)
+    public PowerupInfo GetPowerupById(int id)
     {
         PowerupInfo powerupInfo = null;
 
         for (int i = 0; i < allPowerups.Count; i++)
         {
-            if (allPowerups[i].id == pn)
+            if (allPowerups[i].id == id)
             {
                 powerupInfo = allPowerups[i];
             }
@@ -485,13 +485,13 @@ public class PowerUpManager : MonoBehaviour
         return powerupInfo;
     }
 
-    public float GetDurationById(int pn)
+    public float GetDurationById(int id)
     {
         float returnFloat = 0;
 
         for (int i = 0; i < allPowerups.Count; i++)
         {
-            if (allPowerups[i].id == pn)
+            if (allPowerups[i].id == id)
             {
                 returnFloat = allPowerups[i].levelInfo[allPowerups[i].lvl].duration;
             }
