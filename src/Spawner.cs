@@ -112,7 +112,6 @@ public class Spawner : MonoBehaviour {
     public Vector2 GetRandPos() {
         Transform pos1 = transform.GetChild(0).transform;
         Transform pos2 = transform.GetChild(1).transform;
-        Vector2 rndPos = new Vector2(Random.Range(pos1.position.x, pos2.position.x), Random.Range(pos1.position.y, pos2.position.y));
-        return rndPos;
+        return new Vector2(Random.Range(pos1.position.x, pos2.position.x), Random.Range(pos1.position.y, pos2.position.y));
     }
 }

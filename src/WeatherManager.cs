@@ -78,8 +78,7 @@ public class WeatherManager : MonoBehaviour {
     IEnumerator ShowGraphics(SpriteRenderer sr) {
         for (float t = 0; t < weatherSwitchSpeed; t += Time.deltaTime) {
             Color col = sr.color;
-            float alpha = Mathf.Lerp(0, 1, t / weatherSwitchSpeed);
-            col.a = alpha;
+            col.a = Mathf.Lerp(0, 1, t / weatherSwitchSpeed);
             sr.color = col;
             yield return null;
         }
@@ -90,8 +89,7 @@ public class WeatherManager : MonoBehaviour {
     IEnumerator HideGraphics(SpriteRenderer sr) {
         for (float t = 0; t < weatherSwitchSpeed; t += Time.deltaTime) {
             Color col = sr.color;
-            float alpha = Mathf.Lerp(1, 0, t / weatherSwitchSpeed);
-            col.a = alpha;
+            col.a = Mathf.Lerp(1, 0, t / weatherSwitchSpeed);
             sr.color = col;
             yield return null;
         }
