@@ -21,8 +21,6 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
     public class AdFailedToLoadEventArgs : EventArgs
@@ -46,7 +44,7 @@ namespace GoogleMobileAds.Api
             if (loadedUnit == null) return;
             Debug.Log("Ad: rewarded video " + loadedUnit + " watched to its end");
             loadedUnit = null;
-            OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+            OnAdRewarded?.Invoke(this, new Reward());
         }
     }
 
